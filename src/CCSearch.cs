@@ -345,7 +345,7 @@ namespace CCToolWindow  {
 		/// kind, state, activity, view tag, checkout time, predecessor, comment, master replica,
 		/// checkout user. Columns that do not apply stay "".
 		/// </summary>
-		private void importToIList(System.Collections.IList iListResults)
+		public void importToIList(System.Collections.IList iListResults)
 		{
 
 			CCServices s = CCServices.GetClearCaseServices;
