@@ -58,9 +58,12 @@ namespace CcVsiSearchDefs.Interop
 			CcSearchCriteriaClass c = (CcSearchCriteriaClass)criteria;
 			View view = View.Find(c.searchPath);
 			results = new CcCacheElemListClass();
-			// SEARCH_ALL_FOLDERS (4) and SEARCH_ALL_VOBS (8) take the whole view, SEARCH_SUBFOLDERS (2) the folder's tree.
+			// SEARCH_ALL_FOLDERS (4) and SEARCH_ALL_VOBS (8) take the whole view, SEARCH_SUBFOLDERS (2) the folder's tree;
+			// a file's search takes its folder.
 			bool wholeView = (c.folderOptions & 0xC) != 0;
-			add(results, view, wholeView ? view.Root : Path.GetFullPath(c.searchPath), wholeView || (c.folderOptions & 2) != 0, c.searchType);
+			string folder = Path.GetFullPath(c.searchPath);
+			folder = wholeView ? view.Root : Directory.Exists(folder) ? folder : Path.GetDirectoryName(folder);
+			add(results, view, folder, wholeView || (c.folderOptions & 2) != 0, c.searchType);
 		}
 
 		private static void add(CcCacheElemList results, View view, string folder, bool subfolders, int searchType)
