@@ -387,9 +387,8 @@ namespace CCToolWindow  {
 				ccCacheElem.IsElement(out isElement, out dummy);
 				if (isElement) 
 				{
-					// Reads file-system attributes, so the path must exist on disk or
-					// GetAttributes throws.
-					if ((System.IO.File.GetAttributes(path) & System.IO.FileAttributes.Directory) == System.IO.FileAttributes.Directory)
+					// A path no longer on disk is listed as a file.
+					if (System.IO.Directory.Exists(path))
 					{ 
 						kind = directoryElementKind; 
 					}
@@ -448,7 +447,7 @@ namespace CCToolWindow  {
 				}
 				else
 				{
-					if( (System.IO.File.GetAttributes(path) & System.IO.FileAttributes.Directory) == System.IO.FileAttributes.Directory )
+					if( System.IO.Directory.Exists(path) )
 					{
 						kind = viewPrivateDirectory;
 					}
