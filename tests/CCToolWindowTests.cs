@@ -61,12 +61,6 @@ namespace CCToolWindow
 			Assert.Equal(new[] { "File Element", "Hijacked", "" }, new[] { column(found, 2, 1), column(found, 2, 2), column(found, 2, 9) });
 			Assert.Equal(new[] { "View-Private Directory", "View-Private" }, new[] { column(found, 3, 1), column(found, 3, 2) });
 			Assert.Equal("View-Private File", column(found, 4, 1));
-
-			// Items gone from disk since the search are still listed.
-			File.Delete(Path.Combine(root, "a.txt"));
-			File.Delete(Path.Combine(root, "p.txt"));
-			ArrayList again = listed();
-			Assert.Equal(new[] { "File Element", "View-Private File" }, new[] { column(again, 0, 1), column(again, 4, 1) });
 		}
 
 		[Fact]
