@@ -460,15 +460,15 @@ namespace CCToolWindow  {
 				}
 				ccCacheElem.GetViewTag(out viewTag, out dummy);
 
-				ArrayList aristlistItem = new ArrayList(new String[]{
+				ArrayList listItem = new ArrayList(new String[]{
 					path, kind, state,  activity, viewTag, dateCheckedOut, 
 					predecessorID, comment, ownerMasterRepl, nameCheckedOut});
 
-				iListResults.Add(aristlistItem);
+				iListResults.Add(listItem);
 
 				// Registers the row object with the element under the listener cookie, so later
 				// changes to the element can be reported against this row.
-				uint pIUnknown = (uint)(int)Marshal.GetIUnknownForObject(aristlistItem);
+				uint pIUnknown = (uint)(int)Marshal.GetIUnknownForObject(listItem);
 				ccCacheElem.Watch(listenerCookie, pIUnknown);				
 
 			}
