@@ -319,7 +319,7 @@ namespace CCToolWindow  {
 					||  viewInfo.eViewType == VSI_VIEW_TYPE.VSI_VIEW_TYPE_SNAPSHOT)  //snapshot view
 				{
 					var ccSearch = s.GetLANSearchService;
-					if (s.GetLANSearchService != null)
+					if (ccSearch != null)
 					{
 						ccSearch.Search(searchCriteria, out var searchResults);
 
