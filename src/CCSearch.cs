@@ -238,8 +238,7 @@ namespace CCToolWindow  {
 						if(ccWebOps != null)
 						{
 							bool pbrOn = false;
-							string viewRoot = "";
-							viewRoot = getViewRoot(searchPath);
+							string viewRoot = getViewRoot(searchPath);
 							
 							// Without a view root the query is skipped and false is returned.
 							if(!viewRoot.Equals(""))
