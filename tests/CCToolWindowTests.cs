@@ -10,7 +10,9 @@ namespace CCToolWindow
 	/// </summary>
 	public class CCToolWindowTests
 	{
-		private const int allTypes = 7, checkedOut = 1, subfolders = 2;
+		private const int checkedOut = (int)CCSearch.VSI_SEARCH_TYPE.SEARCH_CHECKEDOUT,
+			allTypes = checkedOut | (int)CCSearch.VSI_SEARCH_TYPE.SEARCH_HIJACKED | (int)CCSearch.VSI_SEARCH_TYPE.SEARCH_VIEW_PRIVATE,
+			subfolders = (int)CCSearch.VSI_SEARCH_FOLDERS.SEARCH_SUBFOLDERS;
 		private readonly CCSearch ccSearch = new CCSearch();
 
 		/// <summary>
